@@ -1,4 +1,3 @@
-using System;
 using System.Net;
 
 namespace LandeRen.Foundation.HttpClient
@@ -6,15 +5,12 @@ namespace LandeRen.Foundation.HttpClient
     /// <summary>
     /// An error status and body returned by a post, handed back in the result tuple.
     /// </summary>
-    public class HttpClientException : Exception
+    public class HttpClientException : HttpResponseException
     {
         public HttpClientException(HttpStatusCode statusCode, string message)
-            : base(message)
+            : base(statusCode, message)
         {
-            StatusCode = statusCode;
         }
-
-        public HttpStatusCode StatusCode { get; }
 
         public HttpResponseException ToHttpResponseException()
         {

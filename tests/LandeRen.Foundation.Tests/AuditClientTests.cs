@@ -23,16 +23,6 @@ namespace LandeRen.Foundation.Tests
             AuditClient.AuditBaseUrl = service.BaseUrl;
         }
 
-        private class Interceptor : AuditClient.IAuditInterceptor
-        {
-            public Action<List<AuditModel>> OnSave;
-
-            public void BeforeSave(List<AuditModel> events)
-            {
-                OnSave(events);
-            }
-        }
-
         private static AuditModel Record(string code, string user)
         {
             return new AuditModel { predicates = new Dictionary<string, string> { { Code, code }, { "User", user } } };
@@ -66,13 +56,15 @@ namespace LandeRen.Foundation.Tests
         }
 
         [Fact]
-        public void AnnotateAuditRecord_AddsTheCommentToTheRecord()
+        public void AnnotateAuditRecord_AddsTheComment_RejectsEmptyInput_AndReturnsFalseForAnUnknownId()
         {
             string id = SaveThree()[1].id;
 
             Assert.True(AuditClient.AnnotateAuditRecord(context, new Dictionary<string, string> { { id, "checked by ann" } }));
             AuditModel annotated = AuditClient.GetAuditsReport(context, new AuditGetRequestRoot()).Results[0].Audits.Single(a => a.id == id);
             Assert.Equal(new[] { "checked by ann" }, annotated.annotations);
+            Assert.Throws<ArgumentException>(() => AuditClient.AnnotateAuditRecord(context, new Dictionary<string, string>()));
+            Assert.False(AuditClient.AnnotateAuditRecord(context, new Dictionary<string, string> { { "no-such-id", "lost" } }));
         }
 
         [Fact]
@@ -91,7 +83,7 @@ namespace LandeRen.Foundation.Tests
         [Fact]
         public void AuditInterceptor_ChangesWhatIsSent_UntilUnregistered()
         {
-            Interceptor interceptor = new Interceptor { OnSave = records => records[0].predicates["User"] = "intercepted" };
+            Interceptor interceptor = new Interceptor { OnAudits = records => records[0].predicates["User"] = "intercepted" };
             AuditClient.RegisterInterceptor(interceptor);
             AuditClient.SaveAuditRecord(context, new List<AuditModel> { Record("EDG-3", "ann") });
             AuditClient.UnRegisterInterceptor(interceptor);
@@ -105,7 +97,7 @@ namespace LandeRen.Foundation.Tests
         public void SaveAuditRecord_RejectsBadBatches_BeforeAnyInterceptorRuns()
         {
             int calls = 0;
-            Interceptor interceptor = new Interceptor { OnSave = records => calls++ };
+            Interceptor interceptor = new Interceptor { OnAudits = records => calls++ };
             AuditClient.RegisterInterceptor(interceptor);
             try
             {
@@ -135,15 +127,6 @@ namespace LandeRen.Foundation.Tests
             Assert.Equal(HttpStatusCode.ServiceUnavailable, saved.Item2);
             Assert.Equal(HttpStatusCode.NotFound, report.StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, annotate.StatusCode);
-        }
-
-        [Fact]
-        public void AnnotateAuditRecord_RejectsEmptyInput_AndReturnsFalseForAnUnknownId()
-        {
-            string id = SaveThree()[0].id;
-
-            Assert.Throws<ArgumentException>(() => AuditClient.AnnotateAuditRecord(context, new Dictionary<string, string>()));
-            Assert.False(AuditClient.AnnotateAuditRecord(context, new Dictionary<string, string> { { id, "found" }, { "no-such-id", "lost" } }));
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using LandeRen.Foundation.Audit;
+using LandeRen.Foundation.Logging;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -68,6 +70,25 @@ namespace LandeRen.Foundation.Tests
         public void Dispose()
         {
             process.Kill();
+        }
+    }
+
+    /// <summary>
+    /// An interceptor for either client, doing what the test gives it.
+    /// </summary>
+    public class Interceptor : LoggingClient.ILogInterceptor, AuditClient.IAuditInterceptor
+    {
+        public Action<List<EventMessageModel>> OnLogs;
+        public Action<List<AuditModel>> OnAudits;
+
+        public void BeforeSave(List<EventMessageModel> logEvents)
+        {
+            OnLogs(logEvents);
+        }
+
+        public void BeforeSave(List<AuditModel> events)
+        {
+            OnAudits(events);
         }
     }
 

@@ -19,16 +19,6 @@ namespace LandeRen.Foundation.Tests
             LoggingClient.LoggingBaseUrl = service.BaseUrl;
         }
 
-        private class Interceptor : LoggingClient.ILogInterceptor
-        {
-            public Action<List<EventMessageModel>> OnSave;
-
-            public void BeforeSave(List<EventMessageModel> logEvents)
-            {
-                OnSave(logEvents);
-            }
-        }
-
         private static EventMessagesModel Logs(params string[] messages)
         {
             return new EventMessagesModel { logs = new List<EventMessageModel>(Array.ConvertAll(messages, m => new EventMessageModel { level = "Info", message = m })) };
@@ -48,9 +38,9 @@ namespace LandeRen.Foundation.Tests
         [Fact]
         public void Interceptors_ChangeWhatIsSent_FailuresAreSwallowed_AndUnregisteredOnesDoNotRun()
         {
-            Interceptor failing = new Interceptor { OnSave = logs => throw new InvalidOperationException() };
+            Interceptor failing = new Interceptor { OnLogs = logs => throw new InvalidOperationException() };
             int calls = 0;
-            Interceptor changing = new Interceptor { OnSave = logs => logs[0].message += " (intercepted " + ++calls + ")" };
+            Interceptor changing = new Interceptor { OnLogs = logs => logs[0].message += " (intercepted " + ++calls + ")" };
             LoggingClient.RegisterInterceptor(failing);
             LoggingClient.RegisterInterceptor(changing);
             var intercepted = LoggingClient.SaveLog(context, Logs("to intercept"));
