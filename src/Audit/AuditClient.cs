@@ -102,7 +102,12 @@ namespace LandeRen.Foundation.Audit
             }
 
             //intercept the call
-            foreach (var interceptor in interceptors)
+            IAuditInterceptor[] current;
+            lock (interceptors)
+            {
+                current = interceptors.ToArray();
+            }
+            foreach (var interceptor in current)
             {
                 // Interceptor exceptions are swallowed so a failing hook never blocks saving the
                 // audit records.
@@ -293,14 +298,20 @@ namespace LandeRen.Foundation.Audit
                 throw new ArgumentException("interceptor cannot be null", "interceptor");
             }
             // Duplicates are not rejected; an interceptor registered twice runs twice per save.
-            interceptors.Add(interceptor);
+            lock (interceptors)
+            {
+                interceptors.Add(interceptor);
+            }
         }
 
         public static void UnRegisterInterceptor(IAuditInterceptor interceptor)
         {
             // Removes only the first matching registration; removing an unregistered interceptor
             // does nothing.
-            interceptors.Remove(interceptor);
+            lock (interceptors)
+            {
+                interceptors.Remove(interceptor);
+            }
         }
 
     }

@@ -26,7 +26,12 @@ namespace LandeRen.Foundation.Logging
         {
             // Interceptors run in registration order and receive the same list that is posted, so
             // changes they make are sent.
-            foreach (var interceptor in interceptors)
+            ILogInterceptor[] current;
+            lock (interceptors)
+            {
+                current = interceptors.ToArray();
+            }
+            foreach (var interceptor in current)
             {
                 // An interceptor failure is swallowed so it never stops the log from being sent.
                 try
@@ -61,14 +66,20 @@ namespace LandeRen.Foundation.Logging
                 throw new ArgumentException("interceptor cannot be null", "interceptor");
             }
             // Duplicates are not rejected; an interceptor registered twice runs twice per save.
-            interceptors.Add(interceptor);
+            lock (interceptors)
+            {
+                interceptors.Add(interceptor);
+            }
         }
 
         public static void UnRegisterInterceptor(ILogInterceptor interceptor)
         {
             // Removes only the first matching registration; removing an unregistered interceptor
             // does nothing.
-            interceptors.Remove(interceptor);
+            lock (interceptors)
+            {
+                interceptors.Remove(interceptor);
+            }
         }
     }
 }
